@@ -44,15 +44,27 @@ namespace aip6
         public Font Font { get; set; } = new Font("Arial", 12);
 
         /// <summary>
-        /// These read-only properties are written to JSON in place of the ignored Font, but having
-        /// no setter they are not read back on load.
+        /// These properties are written to JSON in place of the ignored Font. Each setter rebuilds
+        /// Font with the other two kept, so a load or an undo snapshot reads the font back.
         /// </summary>
-        public string FontFamilyName => Font?.FontFamily.Name;
+        public string FontFamilyName
+        {
+            get => Font?.FontFamily.Name;
+            set => Font = new Font(value, FontSize, FontStyle);
+        }
         /// <summary>
         /// With no Font, 12 is reported to match the default Arial 12 font.
         /// </summary>
-        public float FontSize => Font?.Size ?? 12;
-        public FontStyle FontStyle => Font?.Style ?? FontStyle.Regular;
+        public float FontSize
+        {
+            get => Font?.Size ?? 12;
+            set => Font = new Font(FontFamilyName, value, FontStyle);
+        }
+        public FontStyle FontStyle
+        {
+            get => Font?.Style ?? FontStyle.Regular;
+            set => Font = new Font(FontFamilyName, FontSize, value);
+        }
 
         public void RestoreFont()
         {

@@ -37,6 +37,8 @@ namespace aip6
             pnlCanvas.MouseMove += PnlCanvas_MouseMove;
             pnlCanvas.MouseUp += PnlCanvas_MouseUp;
             pnlCanvas.MouseClick += PnlCanvas_MouseClick;
+            // The canvas panel can't take focus, so the form gets the wheel, in canvas coordinates.
+            this.MouseWheel += PnlCanvas_MouseWheel;
             this.KeyDown += MainForm_KeyDown;
             this.FormClosing += MainForm_FormClosing;
             // KeyPreview lets the form see shortcut keys before the focused control does.
@@ -243,6 +245,7 @@ namespace aip6
                     // either dialog leaves the fill unchanged.
                     if (colorDialog1.ShowDialog() == DialogResult.OK && colorDialog2.ShowDialog() == DialogResult.OK)
                     {
+                        SaveState();
                         selectedShape.FillColor = colorDialog1.Color;
                         selectedShape.FillGradientColor = colorDialog2.Color;
                         isModified = true;
@@ -273,6 +276,7 @@ namespace aip6
                     {
                         if (cmb.SelectedItem is DashStyle newStyle)
                         {
+                            SaveState();
                             selectedShape.Style = newStyle;
                             isModified = true;
                             pnlCanvas.Invalidate();
@@ -299,6 +303,7 @@ namespace aip6
                 {
                     if (colorDialog.ShowDialog() == DialogResult.OK)
                     {
+                        SaveState();
                         selectedShape.FillColor = colorDialog.Color;
                         // A plain fill clears any gradient colour, so DrawShape draws a solid
                         // brush.
@@ -331,6 +336,7 @@ namespace aip6
                         // and shows an error.
                         if (int.TryParse(txtInput.Text, out int newThickness) && newThickness > 0)
                         {
+                            SaveState();
                             selectedShape.Thickness = newThickness;
                             isModified = true;
                             pnlCanvas.Invalidate();
@@ -379,6 +385,7 @@ namespace aip6
                 {
                     if (colorDialog.ShowDialog() == DialogResult.OK)
                     {
+                        SaveState();
                         selectedShape.Color = colorDialog.Color;
                         isModified = true;
                         pnlCanvas.Invalidate();
@@ -394,6 +401,7 @@ namespace aip6
         {
             if (selectedShape != null)
             {
+                SaveState();
                 // Removes by reference, so only this exact instance is removed.
                 shapes.Remove(selectedShape);
                 selectedShape = null;
@@ -409,6 +417,10 @@ namespace aip6
             if (selectedShape != null)
             {
                 MessageBox.Show("Кликните на новое место на холсте", "Перемещение");
+                // Until the move is done the click goes to MoveShape_MouseClick alone.
+                pnlCanvas.MouseClick -= PnlCanvas_MouseClick;
+                pnlCanvas.MouseClick -= MoveShape_MouseClick;
+                pnlCanvas.MouseClick += MoveShape_MouseClick;
             }
         }
 
@@ -429,8 +441,10 @@ namespace aip6
             else if (selectedShape != null)
             {
                 // Двигаем выбранную фигуру
-                int dx = e.X - selectedShape.Start.X;
-                int dy = e.Y - selectedShape.Start.Y;
+                SaveState();
+                Point location = ToCanvas(e.Location);
+                int dx = location.X - selectedShape.Start.X;
+                int dy = location.Y - selectedShape.Start.Y;
                 selectedShape.Start = new Point(selectedShape.Start.X + dx, selectedShape.Start.Y + dy);
                 selectedShape.End = new Point(selectedShape.End.X + dx, selectedShape.End.Y + dy);
                 isModified = true; // С целью изменения состояния.
@@ -475,8 +489,8 @@ namespace aip6
                 isDrawing = true;
                 currentShape = new Shape()
                 {
-                    Start = e.Location,
-                    End = e.Location,
+                    Start = ToCanvas(e.Location),
+                    End = ToCanvas(e.Location),
                     Color = (Color)tcmbColor.SelectedItem,
                     Style = (DashStyle)tcmbStyle.SelectedItem,
                     Type = (ShapeType)tcmbShape.SelectedItem
@@ -532,7 +546,7 @@ namespace aip6
         {
             if (isDrawing && currentShape != null)
             {
-                Point currentPoint = e.Location;
+                Point currentPoint = ToCanvas(e.Location);
 
                 // Привязка линии (Shift)
                 if (ModifierKeys.HasFlag(Keys.Shift) && currentShape.Type == ShapeType.Line)
@@ -571,6 +585,7 @@ namespace aip6
                 }
             }
 
+            SaveState();
             shapes.Add(currentShape);
             currentShape = null;
             isModified = true;
@@ -585,8 +600,7 @@ namespace aip6
         private void PnlCanvas_Paint(object sender, PaintEventArgs e)
         {
             // Scale is applied before translate, so scrollPosition is subtracted in unscaled
-            // units. Mouse positions are never mapped back through this transform, so hit testing
-            // and new shapes use raw panel coordinates.
+            // units. ToCanvas maps mouse positions back through this transform.
             e.Graphics.ScaleTransform(zoomFactor, zoomFactor);
             e.Graphics.TranslateTransform(-scrollPosition.X, -scrollPosition.Y);
 
@@ -601,6 +615,14 @@ namespace aip6
                 DrawShape(e.Graphics, currentShape);
             }
         }
+        /// <summary>
+        /// Maps a panel position back through the zoom transform of PnlCanvas_Paint.
+        /// </summary>
+        private Point ToCanvas(Point location)
+        {
+            return Point.Round(new PointF(location.X / zoomFactor + scrollPosition.X, location.Y / zoomFactor + scrollPosition.Y));
+        }
+
         /// <summary>
         /// The fill brush is made once per shape and disposed at the end. A gradient is only used
         /// when both fill colours are set.
@@ -862,7 +884,9 @@ namespace aip6
                         var json = File.ReadAllText(ofd.FileName);
                         // Replaces the whole list, and each shape then rebuilds its font from the
                         // stored data. The unsaved flag is cleared, but the undo history is kept.
-                        shapes = JsonSerializer.Deserialize<List<Shape>>(json);
+                        var loaded = JsonSerializer.Deserialize<List<Shape>>(json);
+                        SaveState();
+                        shapes = loaded;
                         // Восстановление шрифта
                         foreach (var shape in shapes)
                         {
@@ -880,10 +904,11 @@ namespace aip6
         }
 
         /// <summary>
-        /// Clears the list in place. No undo snapshot is taken.
+        /// Clears the list in place, after an undo snapshot.
         /// </summary>
         private void tsbClear_Click(object sender, EventArgs e)
         {
+            SaveState();
             shapes.Clear();
             pnlCanvas.Invalidate();
             isModified = true;
@@ -895,9 +920,9 @@ namespace aip6
             if (isModified)
             {
                 var result = MessageBox.Show("Сохранить изменения перед выходом?", "Внимание", MessageBoxButtons.YesNoCancel);
-                // Answering Yes runs the save dialog. If the user cancels that dialog, the form
-                // still closes.
-                if (result == DialogResult.Yes) tsbSave_Click(null, null);
+                // Answering Yes runs the save dialog. If that save does not happen, the form stays
+                // open.
+                if (result == DialogResult.Yes) { tsbSave_Click(null, null); e.Cancel = isModified; }
                 else if (result == DialogResult.Cancel) e.Cancel = true;
             }
         }
@@ -932,7 +957,7 @@ namespace aip6
                         // easier to hit.
                         using (Pen pen = new Pen(shape.Color, shape.Thickness + 5)) // Увеличиваем ширину для удобства
                         {
-                            if (path.IsOutlineVisible(e.Location, pen))
+                            if (path.IsOutlineVisible(ToCanvas(e.Location), pen))
                             {
                                 selectedShape = shape;
                                 pnlCanvas.Invalidate();
@@ -1020,10 +1045,17 @@ namespace aip6
                     case Keys.M:
                         MoveShape_Click(sender, e);
                         break;
+                    case Keys.Z:
+                        Undo();
+                        break;
+                    case Keys.Y:
+                        Redo();
+                        break;
                 }
             }
             else if (e.KeyCode == Keys.Delete && selectedShape != null)
             {
+                SaveState();
                 shapes.Remove(selectedShape);
                 selectedShape = null;
                 isModified = true;
