@@ -480,7 +480,7 @@ namespace aip6
                 }
 
                 // Обработка ввода толщины
-                if (tcmbThickness.SelectedItem == null && string.IsNullOrWhiteSpace(tcmbThickness.ComboBox.Text))
+                if (tcmbThickness.SelectedItem == null && !(int.TryParse(tcmbThickness.ComboBox.Text, out int typedThickness) && typedThickness > 0))
                 {
                     MessageBox.Show("Выберите или введите толщину линии!");
                     return;
@@ -636,8 +636,9 @@ namespace aip6
             {
                 if (shape.FillGradientColor != null)
                 {
-                    // The gradient spans the shape's bounding box from corner to corner.
-                    brush = new LinearGradientBrush(rect, shape.FillColor.Value, shape.FillGradientColor.Value, LinearGradientMode.ForwardDiagonal);
+                    // The gradient spans the shape's bounding box from corner to corner. The brush
+                    // needs an area, so a flat box (a straight line) is widened to one pixel.
+                    brush = new LinearGradientBrush(new Rectangle(rect.X, rect.Y, Math.Max(rect.Width, 1), Math.Max(rect.Height, 1)), shape.FillColor.Value, shape.FillGradientColor.Value, LinearGradientMode.ForwardDiagonal);
                 }
                 else
                 {
@@ -844,6 +845,7 @@ namespace aip6
 
             if (brush != null) g.FillPath(brush, path);
             g.DrawPath(pen, path);
+            path.Dispose();
         }
 
 

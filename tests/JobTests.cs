@@ -55,11 +55,14 @@ public class JobTests : IDisposable
 
         var seen = new List<string>();
         Combo("tcmbThickness").SelectedIndex = -1;
-        Combo("tcmbThickness").ComboBox.Text = "";
-        Ui.Answer(Ui.Note(seen));
-        ui.Drag(new Point(10, 10), new Point(80, 80));
+        foreach (var typed in new[] { "", "0" })
+        {
+            Combo("tcmbThickness").ComboBox.Text = typed;
+            Ui.Answer(Ui.Note(seen));
+            ui.Drag(new Point(10, 10), new Point(80, 80));
+        }
         Assert.Empty(ui.Shapes);
-        Assert.Equal(new[] { "Выберите или введите толщину линии!" }, seen);
+        Assert.Equal(new[] { "Выберите или введите толщину линии!", "Выберите или введите толщину линии!" }, seen);
 
         var letter = new KeyPressEventArgs('a');
         Ui.Raise(Combo("tcmbThickness").ComboBox, "OnKeyPress", letter);
@@ -137,5 +140,16 @@ public class JobTests : IDisposable
 
         ui.Key(Keys.Delete);
         Assert.Empty(ui.Shapes);
+
+        Combo("tcmbShape").SelectedItem = ShapeType.Line;
+        ui.Drag(new Point(10, 40), new Point(90, 40));
+        ui.Mouse("OnMouseClick", MouseButtons.Right, new Point(50, 40));
+        menu.Close();
+        Ui.Answer(Ui.Close(DialogResult.OK), Ui.Close(DialogResult.OK));
+        menu.Items.Cast<ToolStripItem>().First(i => i.Text == "Залить градиентом").PerformClick();
+        Assert.NotNull(ui.Shapes[0].FillGradientColor);
+        using (var bitmap = new Bitmap(100, 100))
+        using (var graphics = Graphics.FromImage(bitmap))
+            Ui.Raise(ui.Canvas, "OnPaint", new PaintEventArgs(graphics, new Rectangle(0, 0, 100, 100)));
     }
 }
