@@ -18,23 +18,9 @@ namespace aip6
         public DashStyle Style { get; set; }
         public ShapeType Type { get; set; }
 
-        [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        private Color? _fillColor = null;
+        public Color? FillColor { get; set; }
 
-        public Color? FillColor
-        {
-            get => _fillColor;
-            set => _fillColor = value;
-        }
-
-        [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        private Color? _fillGradientColor = null;
-
-        public Color? FillGradientColor
-        {
-            get => _fillGradientColor;
-            set => _fillGradientColor = value;
-        }
+        public Color? FillGradientColor { get; set; }
 
         public List<Point> Points { get; set; }
         public bool IsArrow { get; set; }
