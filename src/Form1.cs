@@ -690,7 +690,7 @@ namespace aip6
                     case ShapeType.RoundedRectangle:
                         // The corner arc box is a fixed 15 pixels. If a side is shorter than that,
                         // the arcs overlap.
-                        DrawRoundedRectangle(g, brush, pen, GetRectangle(shape.Start, shape.End), 15);
+                        DrawRoundedRectangle(g, brush, pen, rect, 15);
                         break;
 
                     case ShapeType.Text:
@@ -698,7 +698,7 @@ namespace aip6
                         {
                             // Text uses the fill brush only when it is solid. A gradient or
                             // missing fill falls back to the outline colour.
-                            if (brush != null && brush is SolidBrush solidBrush)
+                            if (brush is SolidBrush)
                             {
                                 g.DrawString(shape.Text, shape.Font, brush, rect);
                             }
